@@ -78,15 +78,23 @@ namespace CDALogger
             // must match the string used there exactly.
             var appender = ((log4net.Repository.Hierarchy.Logger)logger.Logger).GetAppender("NormalLogFileAppender_" + rootFolder);
             // Closing before removal releases the file handle; the removed appender is not reused.
-            appender.Close();
-            ((log4net.Repository.Hierarchy.Logger)logger.Logger).RemoveAppender(appender);
+            while (appender != null)
+            {
+                appender.Close();
+                ((log4net.Repository.Hierarchy.Logger)logger.Logger).RemoveAppender(appender);
+                appender = ((log4net.Repository.Hierarchy.Logger)logger.Logger).GetAppender("NormalLogFileAppender_" + rootFolder);
+            }
         }
 
         public void CloseErrorLogger(string rootFolder, ILog logger)
         {
             var appender = ((log4net.Repository.Hierarchy.Logger)logger.Logger).GetAppender("ErrorLogFileAppender_" + rootFolder);
-            appender.Close();
-            ((log4net.Repository.Hierarchy.Logger)logger.Logger).RemoveAppender(appender);
+            while (appender != null)
+            {
+                appender.Close();
+                ((log4net.Repository.Hierarchy.Logger)logger.Logger).RemoveAppender(appender);
+                appender = ((log4net.Repository.Hierarchy.Logger)logger.Logger).GetAppender("ErrorLogFileAppender_" + rootFolder);
+            }
         }
     }
 }

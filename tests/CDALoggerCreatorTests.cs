@@ -56,10 +56,25 @@ namespace CDALogger.Tests
         }
 
         [Fact]
-        public void NormalLoggerWithoutConfiguredAppenderWritesNoFile()
+        public void CloseNormalLoggerClosesEveryAppenderOfTheFolder()
+        {
+            var logger = creator.CreateNormalLogger(root, "First");
+            creator.CreateNormalLogger(root, "Second");
+            creator.CloseNormalLogger(root, logger);
+            logger.Info("second");
+            var files = Directory.GetFiles(Path.Combine(root, "log"));
+            Assert.Equal(2, files.Length);
+            Assert.All(files, file => Assert.Empty(File.ReadAllText(file)));
+        }
+
+        [Fact]
+        public void LoggersWithoutConfiguredAppenderWriteNoFileAndClose()
         {
             repository.ResetConfiguration();
-            creator.CreateNormalLogger(root).Info("first");
+            var logger = creator.CreateNormalLogger(root);
+            logger.Info("first");
+            creator.CloseNormalLogger(root, logger);
+            creator.CloseErrorLogger(root, creator.CreateErrorLogger(root));
             Assert.False(Directory.Exists(Path.Combine(root, "log")));
         }
 
