@@ -20,11 +20,11 @@ namespace CDALogger
 
         public ILog CreateNormalLogger(string rootFolder, string logFileName)
         {
-            var operationLogger = LogManager.GetLogger("NormalLogger");
+            var baseLogger = LogManager.GetLogger("NormalLogger");
             // log4net caches loggers by name, so each rootFolder maps to one logger instance;
             // calling this again for the same folder adds a second appender to it.
             var logger = LogManager.GetLogger("NormalLogger_" + rootFolder);
-            var baseFileAppender = ((log4net.Repository.Hierarchy.Logger)operationLogger.Logger).GetAppender("NormalLogFileAppender");
+            var baseFileAppender = ((log4net.Repository.Hierarchy.Logger)baseLogger.Logger).GetAppender("NormalLogFileAppender");
             // Only a configured FileAppender named NormalLogFileAppender on NormalLogger is
             // copied; otherwise the logger is returned with no per-folder file output.
             if (baseFileAppender != null && baseFileAppender is log4net.Appender.FileAppender)
@@ -53,11 +53,11 @@ namespace CDALogger
 
         public ILog CreateErrorLogger(string rootFolder, string logFileName)
         {
-            var operationLogger = LogManager.GetLogger("ErrorLogger");
+            var baseLogger = LogManager.GetLogger("ErrorLogger");
             var logger = LogManager.GetLogger("ErrorLogger_" + rootFolder);
             // Mirrors the normal logger, reading the layout from ErrorLogFileAppender on
             // ErrorLogger.
-            var baseFileAppender = ((log4net.Repository.Hierarchy.Logger)operationLogger.Logger).GetAppender("ErrorLogFileAppender");
+            var baseFileAppender = ((log4net.Repository.Hierarchy.Logger)baseLogger.Logger).GetAppender("ErrorLogFileAppender");
             if (baseFileAppender != null && baseFileAppender is log4net.Appender.FileAppender)
             {
                 var baseAppender = baseFileAppender as log4net.Appender.FileAppender;
