@@ -30,17 +30,17 @@ namespace CDALogger
             if (baseFileAppender != null && baseFileAppender is log4net.Appender.FileAppender)
             {
                 var baseAppender = baseFileAppender as log4net.Appender.FileAppender;
-                var rollingFileAppender = new log4net.Appender.FileAppender();
-                rollingFileAppender.Layout = baseAppender.Layout;
-                rollingFileAppender.Name = "NormalLogFileAppender_" + rootFolder;
+                var folderFileAppender = new log4net.Appender.FileAppender();
+                folderFileAppender.Layout = baseAppender.Layout;
+                folderFileAppender.Name = "NormalLogFileAppender_" + rootFolder;
                 // File name gets a local-time stamp to the second, e.g.
                 // "CDAExport20240131142501.log" under rootFolder\log; two calls within the same
                 // second for one folder target the same file.
-                rollingFileAppender.File = Path.Combine(rootFolder, "log", logFileName + System.DateTime.Now.ToString("yyyyMMddHHmmss") + ".log");
+                folderFileAppender.File = Path.Combine(rootFolder, "log", logFileName + System.DateTime.Now.ToString("yyyyMMddHHmmss") + ".log");
                 // The new appender must be activated after File is set, or it opens no file and
                 // writes nothing.
-                rollingFileAppender.ActivateOptions();
-                ((log4net.Repository.Hierarchy.Logger)logger.Logger).AddAppender(rollingFileAppender);
+                folderFileAppender.ActivateOptions();
+                ((log4net.Repository.Hierarchy.Logger)logger.Logger).AddAppender(folderFileAppender);
             }
 
             return logger;
@@ -61,12 +61,12 @@ namespace CDALogger
             if (baseFileAppender != null && baseFileAppender is log4net.Appender.FileAppender)
             {
                 var baseAppender = baseFileAppender as log4net.Appender.FileAppender;
-                var rollingFileAppender = new log4net.Appender.FileAppender();
-                rollingFileAppender.Layout = baseAppender.Layout;
-                rollingFileAppender.Name = "ErrorLogFileAppender_" + rootFolder;
-                rollingFileAppender.File = Path.Combine(rootFolder, "log", logFileName + System.DateTime.Now.ToString("yyyyMMddHHmmss") + ".log");
-                rollingFileAppender.ActivateOptions();
-                ((log4net.Repository.Hierarchy.Logger)logger.Logger).AddAppender(rollingFileAppender);
+                var folderFileAppender = new log4net.Appender.FileAppender();
+                folderFileAppender.Layout = baseAppender.Layout;
+                folderFileAppender.Name = "ErrorLogFileAppender_" + rootFolder;
+                folderFileAppender.File = Path.Combine(rootFolder, "log", logFileName + System.DateTime.Now.ToString("yyyyMMddHHmmss") + ".log");
+                folderFileAppender.ActivateOptions();
+                ((log4net.Repository.Hierarchy.Logger)logger.Logger).AddAppender(folderFileAppender);
             }
 
             return logger;
