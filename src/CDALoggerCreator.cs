@@ -27,10 +27,9 @@ namespace CDALogger
             var baseFileAppender = ((log4net.Repository.Hierarchy.Logger)baseLogger.Logger).GetAppender("NormalLogFileAppender");
             // Only a configured FileAppender named NormalLogFileAppender on NormalLogger is
             // copied; otherwise the logger is returned with no per-folder file output.
-            if (baseFileAppender != null && baseFileAppender is log4net.Appender.FileAppender)
+            if (baseFileAppender is FileAppender baseAppender)
             {
-                var baseAppender = baseFileAppender as log4net.Appender.FileAppender;
-                var folderFileAppender = new log4net.Appender.FileAppender();
+                var folderFileAppender = new FileAppender();
                 folderFileAppender.Layout = baseAppender.Layout;
                 folderFileAppender.Name = "NormalLogFileAppender_" + rootFolder;
                 // File name gets a local-time stamp to the second, e.g.
@@ -58,10 +57,9 @@ namespace CDALogger
             // Mirrors the normal logger, reading the layout from ErrorLogFileAppender on
             // ErrorLogger.
             var baseFileAppender = ((log4net.Repository.Hierarchy.Logger)baseLogger.Logger).GetAppender("ErrorLogFileAppender");
-            if (baseFileAppender != null && baseFileAppender is log4net.Appender.FileAppender)
+            if (baseFileAppender is FileAppender baseAppender)
             {
-                var baseAppender = baseFileAppender as log4net.Appender.FileAppender;
-                var folderFileAppender = new log4net.Appender.FileAppender();
+                var folderFileAppender = new FileAppender();
                 folderFileAppender.Layout = baseAppender.Layout;
                 folderFileAppender.Name = "ErrorLogFileAppender_" + rootFolder;
                 folderFileAppender.File = Path.Combine(rootFolder, "log", logFileName + System.DateTime.Now.ToString("yyyyMMddHHmmss") + ".log");
